@@ -1,4 +1,3 @@
-using DevExpress.Utils;
 using DevExpress.XtraPrinting;
 
 namespace DevExpress.XtraReports.UI {

@@ -1,0 +1,6 @@
+using System;
+
+namespace DevExpress.XtraReports.Design {
+	public class VerbEventArgs : EventArgs {
+	}
+}
