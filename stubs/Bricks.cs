@@ -96,10 +96,14 @@ namespace DevExpress.XtraPrinting {
 		void DrawRectangle(Color color, float width, RectangleF rect);
 		void DrawString(string text, Font font, Color color, RectangleF rect, StringFormat format);
 	}
+	/// <summary>
+	/// Draws on a Graphics in document units.
+	/// </summary>
 	public class GdiGraphics : IGraphics {
 		Graphics gr;
 		public GdiGraphics(Graphics gr) {
 			this.gr = gr;
+			gr.ScaleTransform(gr.DpiX / GraphicsDpi.Document, gr.DpiY / GraphicsDpi.Document);
 		}
 		public void FillRectangle(Color color, RectangleF rect) {
 			using(Brush brush = new SolidBrush(color))
@@ -111,7 +115,8 @@ namespace DevExpress.XtraPrinting {
 		}
 		public void DrawString(string text, Font font, Color color, RectangleF rect, StringFormat format) {
 			using(Brush brush = new SolidBrush(color))
-				gr.DrawString(text, font, brush, rect, format);
+			using(Font scaled = new Font(font.FontFamily, font.SizeInPoints * GraphicsDpi.Document / 72, font.Style, GraphicsUnit.Pixel))
+				gr.DrawString(text, scaled, brush, rect, format);
 		}
 	}
 }

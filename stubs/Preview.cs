@@ -62,8 +62,7 @@ namespace DevExpress.XtraPrinting {
 		protected override void OnPaint(PaintEventArgs e) {
 			base.OnPaint(e);
 			Graphics g = e.Graphics;
-			g.PageUnit = GraphicsUnit.Document;
-			g.TranslateTransform(AutoScrollPosition.X * GraphicsDpi.Document / g.DpiX, AutoScrollPosition.Y * GraphicsDpi.Document / g.DpiY);
+			g.TranslateTransform(AutoScrollPosition.X, AutoScrollPosition.Y);
 			IGraphics gr = new GdiGraphics(g);
 			SizeF size = ps.PageSettings.PageSize;
 			float y = Gap;

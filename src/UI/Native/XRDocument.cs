@@ -693,6 +693,7 @@ namespace DevExpress.XtraReports.UI.Native {
 					OnChanged(this, EventArgs.Empty);
 			}
 			void BandInfo_Changed(object sender, EventArgs e) {
+				height = -1;
 				RaiseChanged();
 			}
 			void SetChangedHandler(BandInfo bandInfo) {
