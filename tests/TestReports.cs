@@ -7,6 +7,10 @@ using System.Linq;
 using System.Text;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
+using Xunit;
+
+// Mono's GDI+ text layout is not safe to use from several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ReportEngine.Tests {
 	/// <summary>
