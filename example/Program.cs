@@ -37,7 +37,9 @@ class Program {
 			report.PrintingSystem = new XRPrintingSystem();
 		Label(AddBand<TopMarginBand>(report, 40), 0, 650, "Sales by region", null, table);
 		Label(AddBand<ReportHeaderBand>(report, 60), 0, 650, "Sales report", null, table);
-		Label(AddBand<PageHeaderBand>(report, 30), 0, 650, "Customer\tAmount", null, table);
+		PageHeaderBand pageHeader = AddBand<PageHeaderBand>(report, 30);
+		Label(pageHeader, 0, 300, "Customer", null, table);
+		Label(pageHeader, 300, 200, "Amount", null, table);
 		GroupHeaderBand groupHeader = AddBand<GroupHeaderBand>(report, 30);
 		groupHeader.GroupFields.Add(new GroupField("Region"));
 		Label(groupHeader, 0, 300, null, "Region", table);
