@@ -31,7 +31,6 @@ namespace DevExpress.XtraPrinting {
 			CreateArea(Document.FlowArea, CreateDetail);
 			CreateArea(Document.DetailFooterArea, CreateDetailFooter);
 			CreateArea(Document.FlowArea, CreateReportFooter);
-			ps.Document.area = Document.FlowArea;
 			AfterCreate();
 			ps.End();
 		}

@@ -28,11 +28,13 @@ namespace DevExpress.XtraReports.UI {
 		internal virtual XRSummaryCollection Summaries { get { return Parent.Report.Summaries; } }
 		public IXRData XRData { get { return DataProvider.GetXRData(DataSource, DataMember); } }
 		public void MoveNextRow() {
-			XRData.OffsetRowIndex(1);
-			Summaries.OnRowChanged(XRData, this);
+			IXRData data = XRData;
+			data.OffsetRowIndex(1);
+			Summaries.OnRowChanged(data, this);
 		}
 		public bool EndOfData() {
-			return XRData.RowIndex >= XRData.RowCount - 1;
+			IXRData data = XRData;
+			return data.RowIndex >= data.RowCount - 1;
 		}
 		public void OnGroupFinished(XRGroup group) {
 			Summaries.OnGroupFinished(group);
@@ -41,8 +43,9 @@ namespace DevExpress.XtraReports.UI {
 		/// Puts the data on its first row and counts that row in the running summaries.
 		/// </summary>
 		internal void MoveFirstRow() {
-			XRData.OffsetRowIndex(-XRData.RowIndex);
-			Summaries.OnRowChanged(XRData, this);
+			IXRData data = XRData;
+			data.OffsetRowIndex(-data.RowIndex);
+			Summaries.OnRowChanged(data, this);
 		}
 	}
 	public class DetailReportBand : XtraReportBase {
