@@ -60,6 +60,7 @@ namespace DevExpress.XtraPrinting {
 		List<float> breaks = new List<float>();
 		List<Point> unions = new List<Point>();
 		int unionStart = -1;
+		internal int reportHeaderEnd;
 		bool correctImportBrickBounds = true;
 		internal int area = FlowArea;
 		internal LinkBase link;
@@ -185,11 +186,21 @@ namespace DevExpress.XtraPrinting {
 				end++;
 			return end;
 		}
+		/// <summary>
+		/// On the first page the report header's bricks stand at the top, the detail header under them.
+		/// </summary>
 		void AddPage(BrickList bricks, float top, RectangleF useful, float headHeight, float height, float footHeight) {
 			Page page = new Page(ps);
 			page.Rect = new RectangleF(PointF.Empty, ps.PageSettings.PageSize);
+			BrickList reportHeader = new BrickList();
+			if(pages.Count == 0 && bricks != null) {
+				reportHeader.AddRange(bricks.GetRange(0, Math.Min(reportHeaderEnd, bricks.Count)));
+				bricks.RemoveRange(0, reportHeader.Count);
+			}
+			float reportHeaderHeight = reportHeader.Count > 0 ? reportHeader.Bounds.Bottom : 0;
+			AddComposite(page, reportHeader, 0, new RectangleF(useful.X, useful.Y, useful.Width, reportHeaderHeight));
 			AddComposite(page, bricks, -top, new RectangleF(useful.X, useful.Y + headHeight, useful.Width, height));
-			AddComposite(page, areas[DetailHeaderArea], 0, new RectangleF(useful.X, useful.Y, useful.Width, headHeight));
+			AddComposite(page, areas[DetailHeaderArea], 0, new RectangleF(useful.X, useful.Y + reportHeaderHeight, useful.Width, headHeight));
 			AddComposite(page, areas[DetailFooterArea], 0, new RectangleF(useful.X, useful.Y + headHeight + height, useful.Width, footHeight));
 			page.headBricks = areas[PageHeadArea];
 			page.footBricks = areas[PageFootArea];

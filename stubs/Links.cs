@@ -27,6 +27,7 @@ namespace DevExpress.XtraPrinting {
 			CreateArea(Document.PageHeadArea, CreatePageHeader);
 			CreateArea(Document.PageFootArea, CreatePageFooter);
 			CreateArea(Document.FlowArea, CreateReportHeader);
+			ps.Document.reportHeaderEnd = ps.Document.Bricks.Count;
 			CreateArea(Document.DetailHeaderArea, CreateDetailHeader);
 			CreateArea(Document.FlowArea, CreateDetail);
 			CreateArea(Document.DetailFooterArea, CreateDetailFooter);

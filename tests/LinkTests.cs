@@ -23,7 +23,7 @@ namespace ReportEngine.Tests {
 			for(int i = 0; i < pages.Count; i++) {
 				List<string> page = pages[i];
 				Assert.Equal(new[] { "This application was created using the trial version of the XtraReports.", "TM" }, page[0].Split('\t').OrderBy(s => s.Length).Reverse());
-				Assert.Equal(i == 0 ? new[] { "PH", "RH" } : new[] { "PH" }, page.Skip(1).Take(i == 0 ? 2 : 1));
+				Assert.Equal(i == 0 ? new[] { "RH", "PH" } : new[] { "PH" }, page.Skip(1).Take(i == 0 ? 2 : 1));
 				Assert.Equal(i == pages.Count - 1 ? new[] { "RF", "PF", "BM" } : new[] { "PF", "BM" }, page.Skip(page.Count - (i == pages.Count - 1 ? 3 : 2)));
 			}
 			// The notice spans the client width: 650 hundredths of an inch, 624 pixels.
