@@ -201,7 +201,7 @@ namespace DevExpress.XtraReports.UI.Native {
 			}
 			internal void CreateGroupHeaderBand(Band band, int groupIndex, int rowIndex) {
 				if(groupIndex == 0) {
-					// Only the outermost group (index 0) is repeated on pages; its header keeps
+					// Only the innermost group (index 0) is repeated on pages; its header keeps
 					// the data row it was written at so repeats show that row.
 					groupHeaderInfo = groupHeaderInfo.Clone(rowIndex);
 					SetGroupModeOn();
