@@ -58,7 +58,7 @@ namespace DevExpress.XtraPrinting {
 		PointF baseOffset = PointF.Empty;
 		public PointF BaseOffset { get { return baseOffset; } set { baseOffset = value; } }
 		/// <summary>
-		/// The union of the bricks' rects.
+		/// The union of the bricks' rects; empty when there are none.
 		/// </summary>
 		public RectangleF Bounds { get { return GetBounds(0, Count); } }
 		internal RectangleF GetBounds(int from, int to) {

@@ -152,8 +152,8 @@ namespace DevExpress.XtraPrinting {
 			pages.Clear();
 			BrickList flow = areas[FlowArea];
 			RectangleF useful = UsefulPageRect;
-			float headHeight = areas[DetailHeaderArea].Count > 0 ? areas[DetailHeaderArea].Bounds.Bottom : 0;
-			float footHeight = areas[DetailFooterArea].Count > 0 ? areas[DetailFooterArea].Bounds.Bottom : 0;
+			float headHeight = areas[DetailHeaderArea].Bounds.Bottom;
+			float footHeight = areas[DetailFooterArea].Bounds.Bottom;
 			useful.Width = Math.Max(useful.Width, MinPageWidth);
 			float height = Math.Max(useful.Height - headHeight - footHeight, MinPageHeight);
 			BrickList pageBricks = null;
@@ -197,7 +197,7 @@ namespace DevExpress.XtraPrinting {
 				reportHeader.AddRange(bricks.GetRange(0, Math.Min(reportHeaderEnd, bricks.Count)));
 				bricks.RemoveRange(0, reportHeader.Count);
 			}
-			float reportHeaderHeight = reportHeader.Count > 0 ? reportHeader.Bounds.Bottom : 0;
+			float reportHeaderHeight = reportHeader.Bounds.Bottom;
 			AddComposite(page, reportHeader, 0, new RectangleF(useful.X, useful.Y, useful.Width, reportHeaderHeight));
 			AddComposite(page, bricks, -top, new RectangleF(useful.X, useful.Y + headHeight, useful.Width, height));
 			AddComposite(page, areas[DetailHeaderArea], 0, new RectangleF(useful.X, useful.Y + reportHeaderHeight, useful.Width, headHeight));
