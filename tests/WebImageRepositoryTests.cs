@@ -37,8 +37,13 @@ namespace ReportEngine.Tests {
 				page.ProcessRequest(context);
 				IImageRepository repo = new WebImageRepository(page);
 				Image first = Png(Color.Red), second = Png(Color.Red);
+				MemoryStream iconStream = new MemoryStream();
+				SystemIcons.Application.Save(iconStream);
+				Image icon = Image.FromStream(iconStream);
+				string iconSource = repo.GetImageSource(icon);
 				return new[] { Name(first), repo.GetImageSource(first), repo.GetImageSource(second),
-					(page.Application[Name(first)] == first).ToString(), repo.GetImageSource(null) };
+					(page.Application[Name(first)] == first).ToString(), repo.GetImageSource(null),
+					(page.Application[iconSource.Substring("view.aspx?img=".Length)] == icon).ToString() };
 			}
 		}
 		[Fact]
@@ -51,7 +56,7 @@ namespace ReportEngine.Tests {
 					File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
 				Host host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/a", dir);
 				string[] results = host.Run();
-				Assert.Equal(new[] { "view.aspx?img=" + results[0], "view.aspx?img=" + results[0], "True", "" }, results.Skip(1));
+				Assert.Equal(new[] { "view.aspx?img=" + results[0], "view.aspx?img=" + results[0], "True", "", "True" }, results.Skip(1));
 			} finally {
 				Directory.Delete(dir, true);
 			}

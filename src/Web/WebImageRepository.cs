@@ -1,6 +1,7 @@
 using System;
 using DevExpress.XtraPrinting.Export.Web;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Web.UI;
 using System.IO;
 using DevExpress.XtraPrinting.Native;
@@ -15,7 +16,8 @@ namespace DevExpress.XtraReports.Web {
 		/// <summary>
 		/// A null image yields an empty source. Images are kept in application state under a
 		/// checksum of their encoded bytes, so equal images share one URL and the first stored
-		/// stays.
+		/// stays. An image whose format has no encoder (a bitmap made in memory, an icon) is
+		/// encoded as PNG.
 		/// </summary>
 		string IImageRepository.GetImageSource(Image img) {
 			if(img == null) return "";
@@ -27,7 +29,10 @@ namespace DevExpress.XtraReports.Web {
 		}
 		string GetImageName(Image img) {
 			MemoryStream ms = new MemoryStream();
-			img.Save(ms, img.RawFormat);
+			ImageFormat format = img.RawFormat;
+			if(Array.Find(ImageCodecInfo.GetImageEncoders(), codec => codec.FormatID == format.Guid) == null)
+				format = ImageFormat.Png;
+			img.Save(ms, format);
 			Adler32 adler32 = new Adler32();
 			adler32.Calculate(ms.ToArray(), 0, (int)ms.Length);
 			return string.Format("img{0}", adler32.Checksum);
