@@ -103,7 +103,7 @@ namespace DevExpress.XtraReports.Native {
 			}
 		}
 		private void InitializePreviewForm() {
-			ps.PreviewForm.PrintControl.IsMetric = (report.ReportUnit).Equals(ReportUnit.TenthsOfAMillimeter);
+			ps.PreviewForm.PrintControl.IsMetric = report.ReportUnit == ReportUnit.TenthsOfAMillimeter;
 			ps.PreviewForm.PrintControl.ShowPageMargins = report.ShowPreviewMarginLines;
 		}
 		protected override void ApplyPageSettings() {

@@ -11,9 +11,9 @@ namespace DevExpress.XtraReports.UI.Native {
 	public class TableHelper {
 		public static RectangleF[] GetControlRects(IList controls) {
 			// Null entries get an empty rect, so indexes line up with the controls.
-			RectangleF[] rects = new RectangleF[(uint)controls.Count];
+			RectangleF[] rects = new RectangleF[controls.Count];
 			for(int i = 0; i < controls.Count; i++)
-				rects[i] = (XRControl)controls[i] != null ? ((XRControl)controls[i]).Bounds : Rectangle.Empty;
+				rects[i] = controls[i] != null ? ((XRControl)controls[i]).Bounds : Rectangle.Empty;
 			return rects;
 		}
 		public static void SetControlRects(IList controls, RectangleF[] rects, float dpi) {

@@ -21,8 +21,8 @@ namespace DevExpress.XtraReports.UI.Native {
 			private BandInfo pageFooterInfo = new BandInfo(null);
 			private BandInfo topMarginInfo = new BandInfo(null);
 			private BandInfo bottomMarginInfo = new BandInfo(null);
-			private DBBandInfo groupHeaderInfo = new XRDocument.DBBandInfo(null);
-			private DBBandInfo groupFooterInfo = new XRDocument.DBBandInfo(null);
+			private DBBandInfo groupHeaderInfo = new DBBandInfo(null);
+			private DBBandInfo groupFooterInfo = new DBBandInfo(null);
 			
 			bool secondaryBandMode = false;
 			int brickCountBeforeReportHeader = 0;
@@ -188,7 +188,7 @@ namespace DevExpress.XtraReports.UI.Native {
 				// produced bricks and there is still room for it above the first page's bottom.
 				if(brickCountAfterReportHeader > brickCountBeforeReportHeader) {
 					PageRow lastRow = document.pageTable.Last;
-					if((lastRow != null) && (lastRow.Count > 0)) {
+					if(lastRow != null && lastRow.Count > 0) {
 						float offsetY = document.BaseOffset.Y;
 						float top = lastRow[0].Rect.Bottom;
 						float height = pageHeaderInfo.Height;
@@ -508,7 +508,7 @@ namespace DevExpress.XtraReports.UI.Native {
 					float breakValue = this[0];
 					if(breakValue < pageInfo.Rect.Bottom) {
 						RemoveAt(0);
-						if((breakValue) > pageInfo.Rect.Top) {
+						if(breakValue > pageInfo.Rect.Top) {
 							RectangleF rect = pageInfo.Rect;
 							rect.Height = breakValue - rect.Top;
 							pageInfo.Rect = rect;
@@ -644,7 +644,7 @@ namespace DevExpress.XtraReports.UI.Native {
 					this.rowIndex = rowIndex;
 			}
 			protected override BandInfo CreateSelf() {
-				return new XRDocument.DBBandInfo(null);
+				return new DBBandInfo(null);
 			}
 			public override void Assign(BandInfo bandInfo) {
 				// A plain BandInfo is not copied into a DBBandInfo, so both the row index and the
