@@ -11,8 +11,7 @@ namespace DevExpress.XtraReports.Native {
 		public static DetailWriter CreateInstance(XtraReportBase report, PrintingSystem ps) {
 			DetailBand band = report.Bands[BandKind.Detail] as DetailBand;
 			if(band != null) {
-				bool exists = ControlsContainBindSource(band.Controls, report.XRData, report.DataProvider);
-				if(exists) {
+				if(ControlsContainBindSource(band.Controls, report.XRData, report.DataProvider)) {
 					if(ExistsGrouping(report.Bands.GroupCollection))
 						return new GroupedDetailWriter(report, ps);
 					else

@@ -150,8 +150,7 @@ namespace DevExpress.XtraReports.Native {
 				info.Width = report.GetClientSize().Width;
 				// The label spans the client width and is twice the measured text height.
 				info.Height = 2 * info.MeasureHeight(info.Font, info.Borders, info.BorderWidth, info.Text);
-				ControlViewData viewData = info.GetViewDataInternal();
-				writeInfo.Write(info, viewData);
+				writeInfo.Write(info, info.GetViewDataInternal());
 			}
 		}
 		protected override void CreatePageFooter(BrickGraphics graph) {

@@ -17,10 +17,8 @@ namespace DevExpress.XtraReports.UI.Native {
 			return rects;
 		}
 		public static void SetControlRects(IList controls, RectangleF[] rects, float dpi) {
-			for(int i = 0; i < controls.Count; i++) {
-				XRControl ctl = (XRControl)controls[i];
-				SetControlBounds(ctl, rects[i], dpi);
-			}
+			for(int i = 0; i < controls.Count; i++)
+				SetControlBounds((XRControl)controls[i], rects[i], dpi);
 		}
 		public static void SetControlBounds(XRControl ctl, RectangleF rect, float dpi) {
 			if(ctl != null) {
