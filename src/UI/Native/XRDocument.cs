@@ -882,15 +882,15 @@ namespace DevExpress.XtraReports.UI.Native {
 			bounds.Height = brickBounds.Y + brickBounds.Height;
 			return bounds;
 		}
-		PageInfo UpdatePageInfo(PageInfo pageInfo_new, float pageBottom) {
-			PageInfo pgInfo = pageInfo_new.Clone(pageBottom);
+		PageInfo UpdatePageInfo(PageInfo newPageInfo, float pageBottom) {
+			PageInfo pgInfo = newPageInfo.Clone(pageBottom);
 			pageBreaks.Apply(pgInfo);
 			return pgInfo;
 		}
-		PageInfo CreatePageInfo(PageInfo pageInfo_new, bool startFromNewPage) {
-			PageInfo pva = null;
+		PageInfo CreatePageInfo(PageInfo newPageInfo, bool startFromNewPage) {
+			PageInfo pageInfo = null;
 			if(startFromNewPage) {
-				pva = pageInfo_new.Clone(this.bricks.Bounds.Top);
+				pageInfo = newPageInfo.Clone(this.bricks.Bounds.Top);
 			}
 			else {
 				// Continuing on the previous row: if that row ended on a manual break, content
@@ -900,38 +900,38 @@ namespace DevExpress.XtraReports.UI.Native {
 				if(row != null && row.Count > 0) {
 					PageInfo pgInfo = row.PgInfo;
 					if(pgInfo.NextPage) {
-						pva = pageInfo_new.Clone(row[0].Rect.Bottom);
+						pageInfo = newPageInfo.Clone(row[0].Rect.Bottom);
 					}
 					else {
 						row.UpdateBrickList(bricks);
-						pva = pgInfo.Clone(row[0].Rect.Top);
+						pageInfo = pgInfo.Clone(row[0].Rect.Top);
 						pageTable.Remove(row);
 					}
 				}
 				else {
 					// With no previous row the first page starts at the top, y = 0.
-					pva = pageInfo_new.Clone(0);
+					pageInfo = newPageInfo.Clone(0);
 				}
 			}
-			pageBreaks.Apply(pva);
-			return pva;
+			pageBreaks.Apply(pageInfo);
+			return pageInfo;
 		}
-		public int UpdatePageContent(PageInfo pageInfo_new, bool startFromNewPage) {
+		public int UpdatePageContent(PageInfo newPageInfo, bool startFromNewPage) {
 			// Saved before any row is removed or added so RestoreState can roll back to this point
 			// when the group header or footer has to be redone.
 			state.Save(this);
-			PageInfo pva = CreatePageInfo(pageInfo_new, startFromNewPage);
+			PageInfo pageInfo = CreatePageInfo(newPageInfo, startFromNewPage);
 			RectangleF rect = CreateBrickBounds();
 			int pageCount = 0;
 			// Outer loop adds one row of pages per pass while the band's bricks still reach the
 			// current page rectangle; the inner loop extends that row sideways by shifting the
 			// rectangle one page width at a time, so wide content spans several pages in a row.
-			while(rect.IntersectsWith(pva.Rect)) {
-				PageRow row = pageTable.Add(pva);
+			while(rect.IntersectsWith(pageInfo.Rect)) {
+				PageRow row = pageTable.Add(pageInfo);
 				pageCount++;
-				while(rect.IntersectsWith(pva.Rect)) {
-					row.Add(CreatePage(pva.Rect)); 
-					pva.OffsetRect();
+				while(rect.IntersectsWith(pageInfo.Rect)) {
+					row.Add(CreatePage(pageInfo.Rect)); 
+					pageInfo.OffsetRect();
 				}
 				// A row whose pages all came out empty is dropped and not counted, so the returned
 				// count holds only rows with content.
@@ -941,7 +941,7 @@ namespace DevExpress.XtraReports.UI.Native {
 				}
 				// The next row starts at the lowest bottom reached by any page in this row, so all
 				// pages of a row end at the same height.
-				pva = UpdatePageInfo(pageInfo_new, row.UpdatePageBottom());
+				pageInfo = UpdatePageInfo(newPageInfo, row.UpdatePageBottom());
 			}
 			return pageCount;
 		}
